@@ -1,0 +1,13 @@
+using RENNERIX;
+
+
+namespace RENNERIX
+{
+    public partial class AppShell : Shell
+    {
+        public AppShell()
+        {
+            InitializeComponent();
+        }
+    }
+}
