@@ -17,8 +17,8 @@ namespace RENNERIX
         {
             try
             {
-                DateTime frm = dtpFrom.Date;
-                DateTime tDt = dtpTo.Date;
+                DateTime frm = dtpFrom.Date.Value;
+                DateTime tDt = dtpTo.Date.Value;
                 tDt = tDt.AddHours(23);
                 tDt = tDt.AddMinutes(59);
                 tDt = tDt.AddSeconds(59);

@@ -17,8 +17,8 @@ public partial class ItemWise : ContentPage
     {
         try
         {
-            DateTime fromDate = dtpFrom.Date;
-            DateTime toDate = dtpTo.Date;
+            DateTime fromDate = dtpFrom.Date.Value;
+            DateTime toDate = dtpTo.Date.Value;
             toDate = toDate.AddHours(23);
             toDate = toDate.AddMinutes(59);
             toDate = toDate.AddSeconds(59);

@@ -5,11 +5,10 @@ namespace RENNERIX;
 public class SalesService
 {
     private readonly HttpClient client;
-    private string BaseAddress = "http://203.0.113.10:8081";
     public SalesService()
     {
         client = new HttpClient();
-        client.BaseAddress = new Uri(BaseAddress);
+        client.BaseAddress = new Uri(AppSettings.BaseAddress);
     }
 
     public async Task<List<Sales>> GetAllSales()

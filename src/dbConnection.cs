@@ -9,7 +9,7 @@ namespace RENNERIX
         SqlConnection cn;
         public dbConnection()
         {
-            cn = new SqlConnection("Data Source=203.0.113.10,1827;Initial Catalog=SOLRETORLive;User ID=sa;Password=YOUR_DB_PASSWORD;Integrated Security=False;Connect Timeout=15;Encrypt=False;Packet Size=4096");
+            cn = new SqlConnection(AppSettings.ConnectionString);
         }
         private void OpenConnection()
         {
