@@ -1,6 +1,8 @@
-using System.Text.RegularExpressions;
-using RENNERIX;
+using AndroidHostStandIn;
 using SqlServerStandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)] // MAUI's state is static
 
 // Each test gets its own SQL Server stand-in (in memory, free ports) and local data folder.
 public abstract class StandInTest : IDisposable
@@ -10,8 +12,7 @@ public abstract class StandInTest : IDisposable
     protected StandInTest()
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
-        AppSettings.ConnectionString = Regex.Replace(AppSettings.ConnectionString, "Data Source=[^;]*", "Data Source=127.0.0.1," + Server.TdsPort);
-        AppSettings.BaseAddress = Server.ApiAddress;
+        AppHost.PointAt("127.0.0.1," + Server.TdsPort, Server.ApiAddress);
     }
 
     public void Dispose() => Server.Dispose();
