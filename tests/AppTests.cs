@@ -84,10 +84,11 @@ public class AppTests : StandInTest
     }
 
     [Fact]
-    public void DaybookShowsTheErrorWhenSqlServerCannotBeReached()
+    public void DaybookAndItemWiseShowTheErrorWhenSqlServerCannotBeReached()
     {
         var host = LogIn();
         AppHost.PointAt("127.0.0.1,1", Server.ApiAddress);
-        Assert.Contains("ALERT : A network-related or instance-specific error", Run(host, "open Daybook", "tap btnShow"));
+        var shown = Run(host, "open Daybook", "tap btnShow", "open ItemWise", "tap btnShow");
+        Assert.Equal(2, shown.Split("ALERT : A network-related or instance-specific error").Length - 1);
     }
 }
