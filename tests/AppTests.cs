@@ -17,8 +17,7 @@ public class AppTests : StandInTest
     AppHost LogIn(string password = "secret", bool save = true)
     {
         var host = new AppHost(output);
-        foreach (var command in new[] { "set txtUserName sam", "set txtPassword " + password, $"set chkSavePassword {save}", "tap btnLogin" })
-            host.Run(command);
+        Run(host, "set txtUserName sam", "set txtPassword " + password, $"set chkSavePassword {save}", "tap btnLogin");
         return host;
     }
 
@@ -35,10 +34,16 @@ public class AppTests : StandInTest
     {
         var login = Assert.IsType<Login>(new AppHost(output).Visible);
         Assert.IsType<NavigationPage>(login.Parent);
+        string Started()
+        {
+            output.GetStringBuilder().Clear();
+            new AppHost(output).Show();
+            return output.ToString();
+        }
         LogIn(save: true);
-        Assert.EndsWith("txtUserName: sam\ntxtPassword: secret\nchkSavePassword: True\nbtnLogin: [Login]\n", Run(new AppHost(output), "tap nothing", "set txtUserName sam"));
+        Assert.Equal("== Login ==\ntxtUserName: sam\ntxtPassword: secret\nchkSavePassword: True\nbtnLogin: [Login]\n", Started());
         LogIn(save: false);
-        Assert.EndsWith("txtUserName: \ntxtPassword: \nchkSavePassword: False\nbtnLogin: [Login]\n", Run(new AppHost(output), "tap nothing", "set txtUserName"));
+        Assert.Equal("== Login ==\ntxtUserName: \ntxtPassword: \nchkSavePassword: False\nbtnLogin: [Login]\n", Started());
     }
 
     [Fact]
