@@ -27,10 +27,10 @@ namespace RENNERIX
                     " SELECT [InvID],[InvNo],[InvDate],[Party],[Qty],[BillAmt],[UserID]" +
                     " FROM [tblSales] WHERE [UserID]=@UserID" +
                     " AND [InvDate] BETWEEN @FromDate AND @ToDate ORDER BY [InvID]";
-                DataSet ds = cn.ExecuteSelectQuery(strQuery,
+                DataSet ds = await Task.Run(() => cn.ExecuteSelectQuery(strQuery,
                     new SqlParameter("@UserID", AppSettings.UserID),
                     new SqlParameter("@FromDate", SqlDbType.DateTime) { Value = frm },
-                    new SqlParameter("@ToDate", SqlDbType.DateTime) { Value = tDt });
+                    new SqlParameter("@ToDate", SqlDbType.DateTime) { Value = tDt }));
                 List<Sales> lstPro = new List<Sales>();
                 foreach (DataRow row in ds.Tables[0].Rows)
                 {

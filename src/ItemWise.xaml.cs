@@ -35,7 +35,7 @@ public partial class ItemWise : ContentPage
                             + " AND [tblSales].[InvDate] BETWEEN "
                             + "'" + fromDate.ToString("dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "' AND '" + toDate.ToString("dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "' "
                         + " GROUP BY [tblSalesItem].[ItemName] ORDER BY [tblSalesItem].[ItemName]";
-            DataSet ds = dbObj.ExecuteSelectQuery(SelectQ);
+            DataSet ds = await Task.Run(() => dbObj.ExecuteSelectQuery(SelectQ));
             List<SalesItem> lists = new List<SalesItem>();
             foreach (DataRow dr in ds.Tables[0].Rows)
             {

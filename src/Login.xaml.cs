@@ -24,11 +24,19 @@ public partial class Login : ContentPage
 			}
 		}
 	}
-	private void btnLogin_Clicked(object sender, EventArgs e)
+	private async void btnLogin_Clicked(object sender, EventArgs e)
 	{
 		dbConnection db = new dbConnection();
 		DataSet ds = new DataSet();
-		ds = db.ExecuteSelectQuery("SELECT [UserId],[UserName],[Password] FROM [tblUser] WHERE [UserName]='" + txtUserName.Text?.Replace("'", "''") + "' AND [Password]='" + txtPassword.Text?.Replace("'", "''") + "' AND [Active]='True'");
+		try
+		{
+			ds = await Task.Run(() => db.ExecuteSelectQuery("SELECT [UserId],[UserName],[Password] FROM [tblUser] WHERE [UserName]='" + txtUserName.Text?.Replace("'", "''") + "' AND [Password]='" + txtPassword.Text?.Replace("'", "''") + "' AND [Active]='True'"));
+		}
+		catch (Exception ex)
+		{
+			await DisplayAlert("Login", ex.Message, "Cancel");
+			return;
+		}
 		if (ds.Tables[0].Rows.Count>0)
 		{
 			foreach (DataRow dr in ds.Tables[0].Rows)

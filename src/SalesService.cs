@@ -21,6 +21,6 @@ public class SalesService
     }
     public async Task<List<Sales>> GetByDate(DateTime FDate, DateTime TDate)
     {
-        return await client.GetFromJsonAsync<List<Sales>>($"/api/Sales/{FDate}/{TDate}");
+        return await client.GetFromJsonAsync<List<Sales>>($"/api/Sales/{FDate:s}/{TDate:s}");
     }
 }

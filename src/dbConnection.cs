@@ -23,6 +23,7 @@ namespace RENNERIX
             OpenConnection();
             SqlCommand cmd = new SqlCommand(strQuery, cn);
             int affectedRows = cmd.ExecuteNonQuery();
+            CloseConnection();
             return affectedRows;
         }
         public DataSet ExecuteSelectQuery(string strQuery)
@@ -31,6 +32,7 @@ namespace RENNERIX
             SqlDataAdapter da = new SqlDataAdapter(strQuery, cn);
             DataSet ds = new DataSet();
             da.Fill(ds);
+            CloseConnection();
             return ds;
         }
         public DataSet ExecuteSelectQuery(string strQuery, params SqlParameter[] parameters)
@@ -43,6 +45,7 @@ namespace RENNERIX
             }
             DataSet ds = new DataSet();
             da.Fill(ds);
+            CloseConnection();
             return ds;
         }
         public int GetCount(string tblName, string Field, string Condition = "")
@@ -54,6 +57,7 @@ namespace RENNERIX
                 SqlCommand cmd = new SqlCommand(strQuery, cn);
                 int count;
                 object result = cmd.ExecuteScalar();
+                CloseConnection();
                 if (System.DBNull.Value.Equals(result))
                 {
                     count = 0;

@@ -89,11 +89,13 @@ public class AppTests : StandInTest
     }
 
     [Fact]
-    public void DaybookAndItemWiseShowTheErrorWhenSqlServerCannotBeReached()
+    public void LoginDaybookAndItemWiseShowTheErrorWhenSqlServerCannotBeReached()
     {
         var host = LogIn();
         AppHost.PointAt("127.0.0.1,1", Server.ApiAddress);
         var shown = Run(host, "open Daybook", "tap btnShow", "open ItemWise", "tap btnShow");
         Assert.Equal(2, shown.Split("ALERT : A network-related or instance-specific error").Length - 1);
+        Assert.IsType<Login>(LogIn().Visible);
+        Assert.Contains("ALERT Login: A network-related or instance-specific error", output.ToString());
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Android host and MAUI's platform layer: it starts the app as MainApplication
 // does, prints the visible page as text, passes on typed commands and prints alerts. It draws
-// nothing; dispatching runs each action at once.
+// nothing; dispatching runs each action at once, and a tap's awaits come back to the UI thread.
+using System.Collections.Concurrent;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.DependencyInjection;
@@ -17,6 +18,7 @@ public sealed class AppHost : IKeyedServiceProvider, IDispatcherProvider, IDispa
     readonly IMauiContext context;
     readonly Window window;
     readonly TextWriter output;
+    readonly UiThread ui = new();
 
     // Points the app at a SQL Server ("host,port") and the sales API; the rest of the connection string stays.
     public static void PointAt(string sqlServer, string api)
@@ -90,7 +92,7 @@ public sealed class AppHost : IKeyedServiceProvider, IDispatcherProvider, IDispa
                 case ("set", Entry entry): entry.Text = value; break;
                 case ("set", DatePicker picker): picker.Date = DateTime.ParseExact(value, "dd-MM-yyyy", CultureInfo.InvariantCulture); break;
                 case ("set", CheckBox box): box.IsChecked = bool.Parse(value); break;
-                case ("tap", Button button): ((IButtonController)button).SendClicked(); break;
+                case ("tap", Button button): ui.Run(((IButtonController)button).SendClicked); break;
                 case ("open", _) when flyoutItem != null: ((IShellController)shell).OnFlyoutItemSelectedAsync(flyoutItem).Wait(); break;
                 default: output.WriteLine($"unknown command or name: {line}"); return;
             }
@@ -125,6 +127,40 @@ public sealed class AppHost : IKeyedServiceProvider, IDispatcherProvider, IDispa
     }
     public bool DispatchDelayed(TimeSpan delay, Action action) => Dispatch(action);
     public IDispatcherTimer CreateTimer() => throw new NotSupportedException();
+
+    // Runs an action, then what its awaits post back, until the async void handlers it started have ended.
+    sealed class UiThread : SynchronizationContext
+    {
+        readonly BlockingCollection<(SendOrPostCallback, object)> posted = new();
+        int running;
+
+        public override void Post(SendOrPostCallback callback, object state) => posted.Add((callback, state));
+        public override void OperationStarted() => Interlocked.Increment(ref running);
+        public override void OperationCompleted()
+        {
+            if (Interlocked.Decrement(ref running) == 0)
+                posted.Add((_ => { }, null));
+        }
+
+        public void Run(Action action)
+        {
+            var previous = Current;
+            SetSynchronizationContext(this);
+            try
+            {
+                action();
+                while (running > 0 || posted.Count > 0)
+                {
+                    var (callback, state) = posted.Take();
+                    callback(state);
+                }
+            }
+            finally
+            {
+                SetSynchronizationContext(previous);
+            }
+        }
+    }
 
     sealed class WindowHandler : ElementHandler<IElement, object>
     {

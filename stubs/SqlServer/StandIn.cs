@@ -79,8 +79,7 @@ public sealed partial class StandIn : IDisposable
         }
     }
 
-    // GET /api/Sales, /api/Sales/{id}, /api/Sales/{from}/{to}; the dates may hold '/', so the
-    // segments after /api/Sales are split in half.
+    // GET /api/Sales, /api/Sales/{id}, /api/Sales/{from}/{to}.
     async Task ServeApi()
     {
         while (api.IsListening)
@@ -97,15 +96,15 @@ public sealed partial class StandIn : IDisposable
                 else
                 {
                     var rest = path[2..];
-                    int half = rest.Length / 2;
                     var sales = rest.Length switch
                     {
                         0 => Sales("", []),
                         1 => Sales(" WHERE [InvID]=@id", [("@id", rest[0])]),
-                        _ => Sales(" WHERE [InvDate] BETWEEN @from AND @to",
-                            [("@from", DateTime.Parse(string.Join('/', rest[..half]))), ("@to", DateTime.Parse(string.Join('/', rest[half..])))]),
+                        2 => Sales(" WHERE [InvDate] BETWEEN @from AND @to", [("@from", DateTime.Parse(rest[0], CultureInfo.InvariantCulture)),
+                            ("@to", DateTime.Parse(rest[1], CultureInfo.InvariantCulture))]),
+                        _ => null,
                     };
-                    if (rest.Length == 1 && sales.Count == 0)
+                    if (sales == null || rest.Length == 1 && sales.Count == 0)
                         response.StatusCode = 404;
                     else
                     {
