@@ -27,7 +27,7 @@ public partial class Login : ContentPage
 	private async void btnLogin_Clicked(object sender, EventArgs e)
 	{
 		dbConnection db = new dbConnection();
-		DataSet ds = new DataSet();
+		DataSet ds;
 		try
 		{
 			ds = await Task.Run(() => db.ExecuteSelectQuery("SELECT [UserId],[UserName],[Password] FROM [tblUser] WHERE [UserName]='" + txtUserName.Text?.Replace("'", "''") + "' AND [Password]='" + txtPassword.Text?.Replace("'", "''") + "' AND [Active]='True'"));
